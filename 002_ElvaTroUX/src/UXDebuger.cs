@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace ElvaTro.UX
+{
+    /// <summary>
+    /// Empty component.
+    /// </summary>
+    public sealed class UXDebuger : MonoBehaviour
+    {
+        
+    }
+}

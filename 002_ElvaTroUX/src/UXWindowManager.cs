@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Cysharp.Threading.Tasks;
+using MackySoft.SerializeReferenceExtensions;
 using UnityEngine;
 using UnityEngine.Events;
 

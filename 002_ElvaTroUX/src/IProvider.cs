@@ -1,0 +1,7 @@
+namespace ElvaTro.UX
+{
+    public interface IProvider<T>
+    {
+        T Get();
+    }
+}

@@ -93,7 +93,6 @@ namespace UnityEngine.UIElements
 
     public class ChangeEvent<T>
     {
-        public T previousValue { get; init; }
         public T newValue { get; init; }
     }
 
@@ -108,9 +107,8 @@ namespace UnityEngine.UIElements
             set
             {
                 if (EqualityComparer<T>.Default.Equals(_value, value)) return;
-                var previous = _value;
                 _value = value;
-                callbacks?.Invoke(new ChangeEvent<T> { previousValue = previous, newValue = value });
+                callbacks?.Invoke(new ChangeEvent<T> { newValue = value });
             }
         }
 
@@ -126,8 +124,8 @@ namespace UnityEngine.UIElements
     public class Toggle : BaseField<bool> { }
 
     public enum DisplayStyle { Flex, None }
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
-    public enum Justify { FlexStart, Center, FlexEnd, SpaceBetween, SpaceAround }
+    public enum FlexDirection { Column, Row }
+    public enum Justify { FlexStart }
     public enum LengthUnit { Pixel, Percent }
 
     public struct Length

@@ -136,10 +136,10 @@ namespace UnityEngine
         private static readonly MainThreadContext context = new();
         private static int mainThread;
 
-        public static bool IsMainThread => Environment.CurrentManagedThreadId == mainThread;
+        internal static bool IsMainThread => Environment.CurrentManagedThreadId == mainThread;
 
         /// <summary>Makes the calling thread the main thread, with Unity's SynchronizationContext.</summary>
-        public static void Install()
+        internal static void Install()
         {
             mainThread = Environment.CurrentManagedThreadId;
             SynchronizationContext.SetSynchronizationContext(context);
@@ -153,7 +153,7 @@ namespace UnityEngine
             Install();
         }
 
-        public static void Post(Action action) => posted.Enqueue((_ => action(), null));
+        internal static void Post(Action action) => posted.Enqueue((_ => action(), null));
 
         /// <summary>Runs frames: what was posted before, then Start once, Update and LateUpdate.</summary>
         public static void Step(int frames = 1)
@@ -240,7 +240,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-        public override string ToString() => $"({x}, {y})";
     }
 
     public struct Vector3
@@ -248,7 +247,6 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
         public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
-        public override string ToString() => $"({x}, {y}, {z})";
     }
 
     public struct Rect

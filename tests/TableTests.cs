@@ -22,7 +22,7 @@ namespace ElvaTro.UX.Tests
                 string.Join(" ", Enumerable.Range(0, element[r].childCount).Select(c => (element[r][c] as Label)?.text ?? "-"))));
 
         [Fact]
-        public void TableRebuildsOnlyWhenTheShapeChanges()
+        public void TableRebuildsOnlyWhenTheShapeChangesAndStopsWhenDestroyed()
         {
             var table = Child<UXTable>(Document("<VisualElement name='grid'/>"), "grid");
             Host.Step();
@@ -39,6 +39,14 @@ namespace ElvaTro.UX.Tests
             table.Set(Table(new object[] { "x", null }));
             Assert.Equal("x ", Texts(table.visualElement));
             Assert.Equal(2, table.createTableTimes);
+
+            // Once its object is destroyed, the cancelled switch drops the table silently.
+            Object.Destroy(table.gameObject);
+            var late = Table(new object[] { "y" });
+            late.Disposed += (_, _) => Assert.Fail("disposed");
+            table.Set(late);
+            Assert.Equal("x ", Texts(table.visualElement));
+            Assert.Empty(log.ToString());
         }
 
         [Fact]

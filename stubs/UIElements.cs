@@ -208,7 +208,7 @@ namespace UnityEngine.UIElements
     public class UIDocument : MonoBehaviour
     {
         private VisualElement root;
-        [SerializeField] public VisualTreeAsset visualTreeAsset;
+        public VisualTreeAsset visualTreeAsset;
 
         public VisualElement rootVisualElement
         {

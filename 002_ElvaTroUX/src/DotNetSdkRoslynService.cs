@@ -34,6 +34,7 @@ namespace ElvaTro.Mod
         public static async Task Install()
         {
             var archive = Path.GetTempFileName();
+            var folder = Folder;
             try
             {
                 OnInstall?.Invoke();
@@ -55,9 +56,9 @@ namespace ElvaTro.Mod
                     }
                 }
                 OnDownloadProgress?.Invoke(1);
-                if (Directory.Exists(Folder))
-                    Directory.Delete(Folder, true);
-                ZipFile.ExtractToDirectory(archive, Folder);
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+                ZipFile.ExtractToDirectory(archive, folder);
                 OnInstalled?.Invoke();
             }
             catch (Exception e)

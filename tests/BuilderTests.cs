@@ -85,6 +85,9 @@ namespace ElvaTro.UX.Tests
             Assert.Equal(new Vector3(5, 6, 0), container[0].transform.position);
             marks.UnRegister(b);
             Assert.Equal(1, container.childCount);
+            marks.enabled = false;
+            marks.enabled = true;
+            Assert.Equal(1, container.childCount);
         }
     }
 }

@@ -120,6 +120,8 @@ namespace ElvaTro.UX.Tests
             DotNetSdkRoslynService.OnInstallFailed -= Failed;
             Assert.Equal(failure.Message, install.tooltip);
             Assert.False(DotNetSdkRoslynService.Installed);
+            Assert.Equal("安装", install.text);
+            Assert.True(install.enabledSelf);
         }
 
         [Fact]

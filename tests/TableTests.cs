@@ -73,7 +73,7 @@ namespace ElvaTro.UX.Tests
             bar.Separate = 3;
             Assert.Equal("1 1 1", Opacities());
             bar.Value = 15;
-            Assert.Equal("1 0.5 0.5", Opacities());
+            Assert.Equal("1 0.5 0", Opacities());
         }
     }
 }

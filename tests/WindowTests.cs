@@ -122,13 +122,16 @@ namespace ElvaTro.UX.Tests
         }
 
         [Fact]
-        public void SelectingAnElementOfNoEntryLogsAndGoesOn()
+        public void SelectingAnElementOfNoEntryClosesTheActiveWindowAndGoesOn()
         {
             Host.Step(6);
             manager.Select(navigation['e']);
             Host.Step(3);
-            Assert.Contains("Window is Null", log.ToString());
-            Assert.Contains("Exception: System.NullReferenceException", log.ToString());
+            Assert.Equal("de", Shown());
+            manager.Select(navigation['b']);
+            Host.Step(3);
+            Assert.Equal("bde", Shown());
+            Assert.DoesNotContain("Exception", log.ToString());
         }
     }
 }

@@ -23,8 +23,10 @@ namespace ElvaTro.UX
             DI.Register<IMarkSystem>(this);
             UXUtils.Inject(this);
             // Clears leftover elements from the template so only markers created by Register are
-            // shown.
+            // shown; those already registered are added back after a disable.
             _container.Clear();
+            foreach (var e in _dictionary.Values)
+                _container.Add(e);
         }
 
         public void Register(IMarkObject markObject)

@@ -35,8 +35,8 @@ namespace ElvaTro.UX
         {
             Clear();
 
-            // Block i is full when i*10 is below Value, e.g. Value 50 with 5 blocks gives 1 to 4
-            // full.
+            // Block i is full when i*10 is below Value, half when (i-1)*10 is, else empty, e.g.
+            // Value 50 with 5 blocks gives 1 to 4 full and 5 half.
             for (int i = 1; i <= Separate; i++)
             {
                 var par = this.Create<VisualElement>();
@@ -45,7 +45,7 @@ namespace ElvaTro.UX
                 {
                     par.style.opacity = 1f;
                 }
-                else if ((i + 1) * 10 > value)
+                else if ((i - 1) * 10 < Value)
                 {
                     par.style.opacity = 0.5f;
                 }

@@ -112,8 +112,16 @@ namespace ElvaTro.UX
 
         private void _OnInstallFailed(Exception e)
         {
-            // A failure only sets the tooltip; the buttons keep the state OnInstall gave them.
+            // A failure sets the tooltip and gives the buttons back the state of the current install.
             _installButton.tooltip = e.Message;
+            if (DotNetSdkRoslynService.Installed)
+            {
+                _OnInstalled();
+            }
+            else
+            {
+                _OnUnInstalled();
+            }
         }
     }
 }

@@ -36,9 +36,14 @@ namespace ElvaTro.UX
             }
             activeWindows.Clear();
             // An element matches an entry by name, by its navigation or by its window; no match
-            // leaves window null and index -1.
+            // leaves window null, index -1 and no window active.
             var window = windows.Find(x => x.GetName() == element.name|| x.Navigation == element || x.Window == element);
             index = windows.IndexOf(window);
+            if (window == null)
+            {
+                activeWindow = null;
+                return;
+            }
             activeWindows.Add(window);
             activeWindow = window;
             try
@@ -94,13 +99,13 @@ namespace ElvaTro.UX
         public void Exit()
         {
             hidden = true;
-            activeWindow?.Close();
+            activeWindow?.Close().Forget();
         }
 
         public void Recovery()
         {
             hidden = false;
-            activeWindow?.Open();
+            activeWindow?.Open().Forget();
         }
 
         void Awake()

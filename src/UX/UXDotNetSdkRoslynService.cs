@@ -25,22 +25,22 @@ namespace ElvaTro.UX
         void OnEnable()
         {
 
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstall += _OnInstall;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstalled += _OnInstalled;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnUnInstalled += _OnUnInstalled;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnDownloadProgress += _OnDownloadProgress;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstallFailed += _OnInstallFailed;
+            DotNetSdkRoslynService.OnInstall += _OnInstall;
+            DotNetSdkRoslynService.OnInstalled += _OnInstalled;
+            DotNetSdkRoslynService.OnUnInstalled += _OnUnInstalled;
+            DotNetSdkRoslynService.OnDownloadProgress += _OnDownloadProgress;
+            DotNetSdkRoslynService.OnInstallFailed += _OnInstallFailed;
         }
 
      
         void OnDisable()
         {
 
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstall -= _OnInstall;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstalled -= _OnInstalled;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnUnInstalled -= _OnUnInstalled;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnDownloadProgress -= _OnDownloadProgress;
-            global::ElvaTro.Mod.DotNetSdkRoslynService.OnInstallFailed -= _OnInstallFailed;
+            DotNetSdkRoslynService.OnInstall -= _OnInstall;
+            DotNetSdkRoslynService.OnInstalled -= _OnInstalled;
+            DotNetSdkRoslynService.OnUnInstalled -= _OnUnInstalled;
+            DotNetSdkRoslynService.OnDownloadProgress -= _OnDownloadProgress;
+            DotNetSdkRoslynService.OnInstallFailed -= _OnInstallFailed;
         }
         void Start()
         {
@@ -59,7 +59,7 @@ namespace ElvaTro.UX
             }
             _installButton.clicked += () =>
             {
-                global::ElvaTro.Mod.DotNetSdkRoslynService.Install().Forget();
+                DotNetSdkRoslynService.Install().Forget();
             };
             _uninstallButton.clicked += () =>
             {

@@ -39,19 +39,19 @@ namespace ElvaTro.UX
             // Value 50 with 5 blocks gives 1 to 4 full and 5 half.
             for (int i = 1; i <= Separate; i++)
             {
-                var par = this.Create<VisualElement>();
-                par.style.flexGrow = 1;
+                var block = this.Create<VisualElement>();
+                block.style.flexGrow = 1;
                 if (i * 10 < Value)
                 {
-                    par.style.opacity = 1f;
+                    block.style.opacity = 1f;
                 }
                 else if ((i - 1) * 10 < Value)
                 {
-                    par.style.opacity = 0.5f;
+                    block.style.opacity = 0.5f;
                 }
                 else
                 {
-                    par.style.opacity = 0f;
+                    block.style.opacity = 0f;
                 }
             }
         }
@@ -72,12 +72,12 @@ namespace ElvaTro.UX
             public override void Init(VisualElement ve, IUxmlAttributes bag, CreationContext cc)
             {
                 base.Init(ve, bag, cc);
-                var listView = (ProgressBlock)ve;
+                var progressBlock = (ProgressBlock)ve;
 
                 // Each setter rebuilds, so init builds twice; the second pass has the final
                 // Separate.
-                listView.Value = m_ValueAttribute.GetValueFromBag(bag, cc);
-                listView.Separate = m_SeparateAttribute.GetValueFromBag(bag, cc);
+                progressBlock.Value = m_ValueAttribute.GetValueFromBag(bag, cc);
+                progressBlock.Separate = m_SeparateAttribute.GetValueFromBag(bag, cc);
             }
         }
         public new class UxmlFactory : UxmlFactory<ProgressBlock, UxmlTraits> { }

@@ -25,9 +25,9 @@ namespace ElvaTro.UX
                 // components are then not updated.
                 throw;
             }
-            foreach (var task in components)
+            foreach (var component in components)
             {
-                task.SetActive(active);
+                component.SetActive(active);
             }
         }
 

@@ -29,10 +29,10 @@ namespace ElvaTro.UX
         public async void Select(UXElement element)
         {
             // Iterates over a copy because the list is cleared after the awaits.
-            foreach (var _activeWindow in activeWindows.ToArray())
+            foreach (var openWindow in activeWindows.ToArray())
             {
-                await _activeWindow.Close(_cancellationToken);
-                OnExit.Invoke(_activeWindow.GetName());
+                await openWindow.Close(_cancellationToken);
+                OnExit.Invoke(openWindow.GetName());
             }
             activeWindows.Clear();
             // An element matches an entry by name, by its navigation or by its window; no match
@@ -159,8 +159,8 @@ namespace ElvaTro.UX
                 return true;
             if (index - 1 >= 0)
             {
-                var next = windows[index - 1].Navigation;
-                Select(next);
+                var previous = windows[index - 1].Navigation;
+                Select(previous);
                 return true;
             }
 

@@ -62,25 +62,22 @@ namespace ElvaTro.UX
 
             // Column width is derived from the current layout, e.g. 300 px over 3 columns gives
             // 100; with zero columns this divides by zero and yields Infinity, not an exception.
-            var layout = visualElement.layout;
-            var width = layout.width / t.Columns.Count;
+            var width = visualElement.layout.width / t.Columns.Count;
             var rowCounter = 0;
             var colCounter = 0;
             visualElement.Clear();
             visualElement.style.flexDirection = FlexDirection.Column;
             // The label array must match the new shape before the loops index into it.
             labelTable = new Label[t.Rows.Count, t.Columns.Count];
-            foreach (var rowObj in t.Rows)
+            foreach (DataRow row in t.Rows)
             {
-                var rows = rowObj as DataRow;
                 var newRow = new VisualElement();
                 newRow.style.flexDirection = FlexDirection.Row;
                 SetUpStyle(newRow.style);
                 colCounter = 0;
-                foreach (var colObj in t.Columns)
+                foreach (DataColumn column in t.Columns)
                 {
-                    var cols = colObj as DataColumn;
-                    var text = rows[cols]?.ToString();
+                    var text = row[column]?.ToString();
                     var element = new Label(text);
                     SetUpStyle(element.style);
                     newRow.Add(element);

@@ -66,30 +66,30 @@ namespace ElvaTro.UX
                     return;
                 var data = JArray.Parse(Json);
                 // Column count is the longest row, e.g. [[1,2],[3]] gives 2 columns.
-                var maxCount = data.Max(x => x.Count());
-                var maxRow = data.Count;
-                for (var i = 0; i < maxCount; i++)
+                var columnCount = data.Max(x => x.Count());
+                var rowCount = data.Count;
+                for (var i = 0; i < columnCount; i++)
                 {
                     var column = this.Create<VisualElement>();
                     column.name = $"{nameof(VisualElement)}-{i}";
                     instanceColumns.Add(column);
                 }
 
-                for (var row = 0; row < maxRow; row++)
+                for (var row = 0; row < rowCount; row++)
                 {
-                    var rows = data[row] as JArray;
-                    for (var col = 0; col < maxCount; col++)
+                    var cells = data[row] as JArray;
+                    for (var col = 0; col < columnCount; col++)
                     {
                         var column = instanceColumns[col];
                         // Short rows get an empty spacer so later cells keep row alignment across
                         // columns.
-                        if (col >= rows.Count)
+                        if (col >= cells.Count)
                         {
                             column.Create<VisualElement>();
                             continue;
                         }
 
-                        column.Create<Label>().text = rows[col].ToString();
+                        column.Create<Label>().text = cells[col].ToString();
                     }
                 }
             }

@@ -21,17 +21,17 @@ namespace ElvaTro.UX
 
         void Update()
         {
-            var tt = CurrentToolTip(root.panel);
-            if (tt != "")
+            var toolTip = CurrentToolTip(root.panel);
+            if (toolTip != "")
             {
                 var mouse = Mouse.current;
                 if (mouse == null)
                     return;
-                var p = mouse.position.ReadValue();
+                var screenPosition = mouse.position.ReadValue();
                 // Screen coordinates have y up, panel coordinates have y down, so y is flipped
                 // before conversion.
-                p.y = Screen.height - p.y;
-                var localMousePosition = RuntimePanelUtils.ScreenToPanel(label.panel, p);
+                screenPosition.y = Screen.height - screenPosition.y;
+                var localMousePosition = RuntimePanelUtils.ScreenToPanel(label.panel, screenPosition);
                 // Offsets 24 px right; if that overflows the panel, the label flips to the left
                 // side by its width plus 48.
                 localMousePosition.x += 24;
@@ -40,7 +40,7 @@ namespace ElvaTro.UX
                     localMousePosition.x -= label.layout.width + 48;
 
                 label.visible = true;
-                label.text = tt;
+                label.text = toolTip;
                 label.transform.position = localMousePosition;
             }
             else
@@ -54,11 +54,11 @@ namespace ElvaTro.UX
             // An empty string means no tooltip and hides the label.
             if (!EventSystem.current.IsPointerOverGameObject())
                 return "";
-            var mp = Input.mousePosition;
-            mp.y = Screen.height - mp.y;
-            var ve = panel.Pick(RuntimePanelUtils.ScreenToPanel(panel, mp));
+            var mousePosition = Input.mousePosition;
+            mousePosition.y = Screen.height - mousePosition.y;
+            var picked = panel.Pick(RuntimePanelUtils.ScreenToPanel(panel, mousePosition));
 	
-            return ve != null ? ve.tooltip : "";
+            return picked != null ? picked.tooltip : "";
         }
     }
 }

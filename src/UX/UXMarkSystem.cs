@@ -16,7 +16,7 @@ namespace ElvaTro.UX
         [UXBindPath("mark-container")] private VisualElement _container;
 
         private readonly CacheList<IMarkObject> _markObjects = new();
-        private readonly ConcurrentDictionary<int, VisualElement> _dictionary = new();
+        private readonly ConcurrentDictionary<int, VisualElement> _markElements = new();
 
         private void OnEnable()
         {
@@ -25,7 +25,7 @@ namespace ElvaTro.UX
             // Clears leftover elements from the template so only markers created by Register are
             // shown; those already registered are added back after a disable.
             _container.Clear();
-            foreach (var e in _dictionary.Values)
+            foreach (var e in _markElements.Values)
                 _container.Add(e);
         }
 
@@ -34,13 +34,13 @@ namespace ElvaTro.UX
             _markObjects.Add(markObject);
             // Keyed by Id, so a second registration with the same Id reuses the existing marker
             // instead of creating another.
-            _dictionary.GetOrAdd(markObject.Id, Create);
+            _markElements.GetOrAdd(markObject.Id, Create);
         }
 
         public void UnRegister(IMarkObject markObject)
         {
             _markObjects.Remove(markObject);
-            if (_dictionary.TryRemove(markObject.Id, out var e))
+            if (_markElements.TryRemove(markObject.Id, out var e))
                 e.RemoveFromHierarchy();
         }
 
@@ -50,7 +50,7 @@ namespace ElvaTro.UX
             {
                 // Runs in LateUpdate so markers use positions after this frame's movement; throws
                 // if an object's Id has no marker.
-                _dictionary[mark.Id].SetPosition(mark.Position);
+                _markElements[mark.Id].SetPosition(mark.Position);
             }
         }
 

@@ -53,10 +53,6 @@ namespace ElvaTro.UX
             catch (Exception)
             {
                 Debug.LogWarning(name);
-                if (window == null)
-                {
-                    Debug.Log("Window is Null");
-                }
                 throw;
             }
             // OnEntry fires only after Open succeeds.
